@@ -1,0 +1,77 @@
+// Stand-in for WMI's System.Management, which Mono doesn't implement: only the members that
+// User.LoggedInUserName calls. It answers queries on Win32_ComputerSystem from this machine.
+using System.Collections.Generic;
+using System.Text.RegularExpressions;
+
+namespace System.Management {
+    public class ManagementBaseObject {
+        readonly Dictionary<string, object?> properties;
+
+        internal ManagementBaseObject(Dictionary<string, object?> properties) {
+            this.properties = properties;
+        }
+
+        public object? this[string propertyName] => properties[propertyName];
+    }
+
+    public class ManagementObject : ManagementBaseObject {
+        internal ManagementObject(Dictionary<string, object?> properties) : base(properties) { }
+    }
+
+    public class ManagementObjectCollection {
+        readonly List<ManagementObject> objects;
+
+        internal ManagementObjectCollection(List<ManagementObject> objects) {
+            this.objects = objects;
+        }
+
+        public ManagementObjectEnumerator GetEnumerator() => new ManagementObjectEnumerator(objects.GetEnumerator());
+
+        public class ManagementObjectEnumerator : IDisposable {
+            List<ManagementObject>.Enumerator enumerator;
+
+            internal ManagementObjectEnumerator(List<ManagementObject>.Enumerator enumerator) {
+                this.enumerator = enumerator;
+            }
+
+            public ManagementBaseObject Current => enumerator.Current;
+
+            public bool MoveNext() => enumerator.MoveNext();
+
+            public void Dispose() => enumerator.Dispose();
+        }
+    }
+
+    public class ManagementObjectSearcher : IDisposable {
+        readonly string queryString;
+
+        public ManagementObjectSearcher(string queryString) {
+            this.queryString = queryString;
+        }
+
+        /// <summary>
+        /// "SELECT a, b FROM Win32_ComputerSystem" gives one object with the named properties
+        /// (all with *); any other class gives none.
+        /// </summary>
+        public ManagementObjectCollection Get() {
+            var objects = new List<ManagementObject>();
+            var match = Regex.Match(queryString, @"^\s*SELECT\s+(.+?)\s+FROM\s+(\w+)\s*$", RegexOptions.IgnoreCase);
+            if (match.Success && match.Groups[2].Value.Equals("Win32_ComputerSystem", StringComparison.OrdinalIgnoreCase)) {
+                var all = new Dictionary<string, object?>(StringComparer.OrdinalIgnoreCase) {
+                    ["Name"] = Environment.MachineName,
+                    ["UserName"] = Environment.MachineName + "\\" + Environment.UserName
+                };
+                var selected = new Dictionary<string, object?>(StringComparer.OrdinalIgnoreCase);
+                foreach (var name in match.Groups[1].Value.Split(',')) {
+                    foreach (var property in all)
+                        if (name.Trim() == "*" || name.Trim().Equals(property.Key, StringComparison.OrdinalIgnoreCase))
+                            selected[property.Key] = property.Value;
+                }
+                objects.Add(new ManagementObject(selected));
+            }
+            return new ManagementObjectCollection(objects);
+        }
+
+        public void Dispose() { }
+    }
+}
