@@ -50,24 +50,16 @@ namespace System.Management {
         }
 
         /// <summary>
-        /// "SELECT a, b FROM Win32_ComputerSystem" gives one object with the named properties
-        /// (all with *); any other class gives none.
+        /// "SELECT … FROM Win32_ComputerSystem" gives one object with this machine's UserName; any
+        /// other class gives none.
         /// </summary>
         public ManagementObjectCollection Get() {
             var objects = new List<ManagementObject>();
-            var match = Regex.Match(queryString, @"^\s*SELECT\s+(.+?)\s+FROM\s+(\w+)\s*$", RegexOptions.IgnoreCase);
-            if (match.Success && match.Groups[2].Value.Equals("Win32_ComputerSystem", StringComparison.OrdinalIgnoreCase)) {
-                var all = new Dictionary<string, object?>(StringComparer.OrdinalIgnoreCase) {
-                    ["Name"] = Environment.MachineName,
+            var match = Regex.Match(queryString, @"^\s*SELECT\s+.+?\s+FROM\s+(\w+)\s*$", RegexOptions.IgnoreCase);
+            if (match.Success && match.Groups[1].Value.Equals("Win32_ComputerSystem", StringComparison.OrdinalIgnoreCase)) {
+                objects.Add(new ManagementObject(new Dictionary<string, object?>(StringComparer.OrdinalIgnoreCase) {
                     ["UserName"] = Environment.MachineName + "\\" + Environment.UserName
-                };
-                var selected = new Dictionary<string, object?>(StringComparer.OrdinalIgnoreCase);
-                foreach (var name in match.Groups[1].Value.Split(',')) {
-                    foreach (var property in all)
-                        if (name.Trim() == "*" || name.Trim().Equals(property.Key, StringComparison.OrdinalIgnoreCase))
-                            selected[property.Key] = property.Value;
-                }
-                objects.Add(new ManagementObject(selected));
+                }));
             }
             return new ManagementObjectCollection(objects);
         }
