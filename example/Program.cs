@@ -1,4 +1,3 @@
-using GalvoNex.DotNetExtensions;
 using System;
 using System.IO;
 using System.Net;

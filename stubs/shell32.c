@@ -2,6 +2,7 @@
    folders of the user's home. Mono ignores PreserveSig = false, so this form returns the UTF-16
    path itself, allocated with malloc, and NULL for an id it doesn't know. */
 #include <stdint.h>
+#include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
 
@@ -20,14 +21,13 @@ uint16_t *SHGetKnownFolderPath(const GUID *rfid, uint32_t dwFlags, void *hToken)
     const char *home = getenv("HOME");
     for (size_t i = 0; home && i < sizeof knownFolders / sizeof knownFolders[0]; i++) {
         if (memcmp(rfid, &knownFolders[i].id, sizeof(GUID)) != 0) continue;
-        size_t homeLength = strlen(home), length = homeLength + 1 + strlen(knownFolders[i].folder);
+        char narrow[4096];
+        int length = snprintf(narrow, sizeof narrow, "%s/%s", home, knownFolders[i].folder);
+        if (length < 0 || length >= (int)sizeof narrow) return NULL;
         uint16_t *path = malloc((length + 1) * sizeof(uint16_t));
         if (!path) return NULL;
         /* UTF-8 bytes are widened one by one: the folder names are ASCII, and so is a home here. */
-        for (size_t j = 0; j < homeLength; j++) path[j] = (unsigned char)home[j];
-        path[homeLength] = '/';
-        for (size_t j = homeLength + 1; j < length; j++) path[j] = (unsigned char)knownFolders[i].folder[j - homeLength - 1];
-        path[length] = 0;
+        for (int j = 0; j <= length; j++) path[j] = (unsigned char)narrow[j];
         return path;
     }
     return NULL;
