@@ -13,9 +13,7 @@ namespace GalvoNex.DotNetExtensions {
             // Applies process-wide to every ServicePointManager user, once, when the type is first
             // used.
             System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls13
-                   | SecurityProtocolType.Tls11
                    | SecurityProtocolType.Tls12 // .NET 4.5+ only
-                   | SecurityProtocolType.Tls
 ;
         }
 

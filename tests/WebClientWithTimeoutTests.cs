@@ -37,6 +37,7 @@ namespace GalvoNex.DotNetExtensions.Tests {
             var client = new WebClientWithTimeout(TimeSpan.FromSeconds(10), maxLength: 100000);
             Assert.Equal(100000, client.DownloadData(url + "100000").Length);
             Assert.Throws<InvalidDataException>(() => client.DownloadData(url + "100001"));
+            Assert.Equal(SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13, ServicePointManager.SecurityProtocol);
         }
 
         [Fact]
