@@ -44,8 +44,7 @@ namespace GalvoNex.DotNetExtensions {
         /// InvalidDataException. Content-Length is not consulted.
         /// </summary>
         public new byte[] DownloadData(string uri) {
-            var httpWebRequest = (HttpWebRequest)WebRequest.Create(uri);
-            SetTimeouts(httpWebRequest);
+            var httpWebRequest = (HttpWebRequest)GetWebRequest(string.IsNullOrEmpty(BaseAddress) ? new Uri(uri) : new Uri(new Uri(BaseAddress), uri));
             using (var response = httpWebRequest.GetResponse()) {
                 using (var rs = response.GetResponseStream()) {
                     var str = new MemoryStream();

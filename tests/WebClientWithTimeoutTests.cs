@@ -11,7 +11,8 @@ namespace GalvoNex.DotNetExtensions.Tests {
         readonly string url;
 
         /// <summary>
-        /// Serves "/N" as a body of N bytes on a free port of 127.0.0.1.
+        /// Serves "/N" as a body of N bytes, or of as many as an X-Length header asks, on a free
+        /// port of 127.0.0.1.
         /// </summary>
         public WebClientWithTimeoutTests() {
             var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -23,7 +24,7 @@ namespace GalvoNex.DotNetExtensions.Tests {
             Task.Run(() => {
                 while (listener.IsListening) {
                     var context = listener.GetContext();
-                    var body = new byte[int.Parse(context.Request.Url.AbsolutePath.Substring(1))];
+                    var body = new byte[int.Parse(context.Request.Headers["X-Length"] ?? context.Request.Url.AbsolutePath.Substring(1))];
                     context.Response.OutputStream.Write(body, 0, body.Length);
                     context.Response.Close();
                 }
@@ -38,6 +39,9 @@ namespace GalvoNex.DotNetExtensions.Tests {
             Assert.Equal(100000, client.DownloadData(url + "100000").Length);
             Assert.Throws<InvalidDataException>(() => client.DownloadData(url + "100001"));
             Assert.Equal(SecurityProtocolType.Tls12 | SecurityProtocolType.Tls13, ServicePointManager.SecurityProtocol);
+            client.BaseAddress = url;
+            client.Headers["X-Length"] = "3";
+            Assert.Equal(3, client.DownloadData("100").Length);
         }
 
         [Fact]
