@@ -192,15 +192,16 @@ namespace GalvoNex.DotNetExtensions {
         /// </summary>
         /// <param name="node">The node.</param>
         public static void Delete(this RegistryKey node) {
-            // node.Name is the full path, for example "HKEY_CURRENT_USER\Software\X". The Path
-            // helpers split it at the last backslash into the parent "HKEY_CURRENT_USER\Software"
-            // and the child "X".
+            // node.Name is the full path, for example "HKEY_CURRENT_USER\Software\X". It is split
+            // at the last backslash into the parent "HKEY_CURRENT_USER\Software" and the child "X";
+            // a forward slash belongs to the name.
             var name = node.Name;
-            var parent = Path.GetDirectoryName(name);
-            var subNodeName = Path.GetFileName(name);
+            var slashIndex = name.LastIndexOf('\\');
+            var parent = name.Left(slashIndex);
+            var subNodeName = name.Rest(slashIndex + 1);
             // The parent is reopened writable because DeleteSubKeyTree needs write access on the
-            // parent.
-            var parentNode = (RegistryKey?)GetNodeOrValue(parent, true);
+            // parent. A parent that is a bare hive name is the hive root itself.
+            var parentNode = parent.Contains("\\") ? (RegistryKey?)GetNodeOrValue(parent, true) : FindRootNode(parent);
             Assertions.Assert(parentNode != null, "Parent found");
             // The node is closed here, so the caller must not use it after this call.
             node.Close();
@@ -229,8 +230,9 @@ namespace GalvoNex.DotNetExtensions {
                         Delete(rootSubNodeForEnumeration);
                         result = true;
                     } else {
-                        var parent = Path.GetDirectoryName(rest);
-                        var subNodeName = Path.GetFileName(rest);
+                        var slashIndex = rest.LastIndexOf('\\');
+                        var parent = rest.Left(Math.Max(slashIndex, 0));
+                        var subNodeName = rest.Rest(slashIndex + 1);
                         // With no backslash after the hive, the parent is empty and the value
                         // lives directly in the hive root.
                         if (parent.IsVisible())

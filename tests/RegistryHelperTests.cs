@@ -56,6 +56,9 @@ namespace GalvoNex.DotNetExtensions.Tests {
             Assert.False(RegistryHelper.Delete(Base + @"\Delete\v"));
             Assert.False(RegistryHelper.Delete("GalvoNexTests"));
             Assert.False(RegistryHelper.Delete(@"HKXX\Software\GalvoNexTests"));
+            RegistryHelper.PutValue(@"HKCR\.gnxtest\v", "x");
+            Assert.True(RegistryHelper.Delete(@"HKCR\.gnxtest"));
+            Assert.Null(RegistryHelper.GetNodeOrValue(@"HKCR\.gnxtest"));
         }
 
         [Fact]
