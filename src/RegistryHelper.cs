@@ -285,7 +285,7 @@ namespace GalvoNex.DotNetExtensions {
                 var type = (string?)extKey.GetValue(null);
                 var typeKey = (RegistryKey?)GetNodeOrValue(Registry.ClassesRoot, type, true);
                 if (typeKey != null) {
-                    var shellKey = typeKey.CreateSubKey("shell");
+                    var shellKey = typeKey.OpenSubKey("shell", true);
                     if (shellKey != null) {
                         if (HasSubNode(shellKey, verb)) {
                             shellKey.DeleteSubKeyTree(verb);
