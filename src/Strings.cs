@@ -65,6 +65,7 @@ namespace GalvoNex.DotNetExtensions {
             foreach (char c in str) {
                 switch (c) {
                     case '"': sb.Append("\\\""); break;
+                    case '\\': sb.Append("\\\\"); break;
                     case '\n': sb.Append("\\n"); break;
                     case '\r': sb.Append("\\r"); break;
                     case '\t': sb.Append("\\t"); break;
