@@ -1,6 +1,5 @@
 using Microsoft.Win32;
 using System;
-using System.CodeDom;
 using System.IO;
 using System.Linq;
 
@@ -225,27 +224,27 @@ namespace GalvoNex.DotNetExtensions {
                 if (root != null) {
                     var rest = Strings.Rest(absolutePath, parts[0].Length + 1);
                     // Opened read-only only as a test; Delete(node) reopens the parent writable.
-                    var rootSubNodeForEnumeration = root.OpenSubKey(rest);
-                    if (rootSubNodeForEnumeration != null) {
-                        Delete(rootSubNodeForEnumeration);
+                    var node = root.OpenSubKey(rest);
+                    if (node != null) {
+                        Delete(node);
                         result = true;
                     } else {
                         var slashIndex = rest.LastIndexOf('\\');
                         var parent = rest.Left(Math.Max(slashIndex, 0));
-                        var subNodeName = rest.Rest(slashIndex + 1);
+                        var valueName = rest.Rest(slashIndex + 1);
                         // With no backslash after the hive, the parent is empty and the value
                         // lives directly in the hive root.
                         if (parent.IsVisible())
-                            rootSubNodeForEnumeration = root.OpenSubKey(parent, true);
+                            node = root.OpenSubKey(parent, true);
                         else
-                            rootSubNodeForEnumeration = root;
-                        if (rootSubNodeForEnumeration != null && ValueExists(rootSubNodeForEnumeration, subNodeName)) {
-                            rootSubNodeForEnumeration.DeleteValue(subNodeName);
+                            node = root;
+                        if (node != null && ValueExists(node, valueName)) {
+                            node.DeleteValue(valueName);
                             result = true;
                         }
                         // Only a key opened here is closed; the static hive root is left open.
                         if (parent.IsVisible())
-                            rootSubNodeForEnumeration?.Close();
+                            node?.Close();
                     }
                 }
             }
@@ -265,7 +264,7 @@ namespace GalvoNex.DotNetExtensions {
             if (type == null) {
                 type = extension.Substring(1) + "file";
                 extKey.SetValue(null, type);
-            };
+            }
             var typeKey = Registry.ClassesRoot.CreateSubKey(type);
             var shellKey = typeKey.CreateSubKey("shell");
             var verbKey = shellKey.CreateSubKey(verb);
@@ -339,8 +338,7 @@ namespace GalvoNex.DotNetExtensions {
         /// </summary>
         public static string ApplicationNodePath {
             get {
-                var path = Path.Combine(@"HKEY_CURRENT_USER\Software", "DorviVik", "Multimedia Xpert");
-                return path;
+                return Path.Combine(@"HKEY_CURRENT_USER\Software", "DorviVik", "Multimedia Xpert");
             }
         }
 
