@@ -23,21 +23,21 @@ namespace GalvoNex.DotNetExtensions {
         /// nothing is loaded, so table stays null and T returns its input unchanged.
         /// </summary>
         static Translator() {
-            var twoLetterLanguageName = CultureInfo.CurrentUICulture.Name;
-            if (twoLetterLanguageName != "en" && twoLetterLanguageName != DefaultLanguage) {
-                var languageFilePath = Path.Combine(ApplicationHelper.ProjectDirectory, LanguageFilePrefix + twoLetterLanguageName + ".txt");
+            var cultureName = CultureInfo.CurrentUICulture.Name;
+            if (cultureName != "en" && cultureName != DefaultLanguage) {
+                var languageFilePath = Path.Combine(ApplicationHelper.ProjectDirectory, LanguageFilePrefix + cultureName + ".txt");
                 if (!File.Exists(Paths.L(languageFilePath, true))) {
-                    var twoLetterShort = twoLetterLanguageName.Left(2);
-                    languageFilePath = Path.Combine(ApplicationHelper.ProjectDirectory, LanguageFilePrefix + twoLetterShort + ".txt");
+                    var twoLetterName = cultureName.Left(2);
+                    languageFilePath = Path.Combine(ApplicationHelper.ProjectDirectory, LanguageFilePrefix + twoLetterName + ".txt");
                     if (File.Exists(Paths.L(languageFilePath, true))) {
-                        twoLetterLanguageName = twoLetterShort;
+                        cultureName = twoLetterName;
                     }
                     else {
-                        foreach (var filename in Directory.EnumerateFiles(ApplicationHelper.ProjectDirectory, LanguageFilePrefix + twoLetterShort + "-??.txt")) {
+                        foreach (var filename in Directory.EnumerateFiles(ApplicationHelper.ProjectDirectory, LanguageFilePrefix + twoLetterName + "-??.txt")) {
                             languageFilePath = filename;
                             // Takes the five characters before ".txt": Length - 9, so
                             // "..._de-DE.txt" gives "de-DE".
-                            twoLetterLanguageName = filename.Substring(filename.Length - 2 - 1 - 2 - 4, 5);
+                            cultureName = filename.Substring(filename.Length - 2 - 1 - 2 - 4, 5);
                             break;
                         }
                     }
@@ -48,8 +48,8 @@ namespace GalvoNex.DotNetExtensions {
                     // pairs of a source line and its translation. Blank lines between pairs are
                     // skipped. The file must not end with an unpaired source line.
                     Assertions.Assert(lines[0] == "Module: Multimedia Xpert", "Module name in file matches");
-                    var t = lines[1].RemoveStart("Culture:").TrimStart() ;
-                    Assertions.Assert(t == twoLetterLanguageName, "Culture in file matches the one in filename");
+                    var culture = lines[1].RemoveStart("Culture:").TrimStart();
+                    Assertions.Assert(culture == cultureName, "Culture in file matches the one in filename");
                     table = new Dictionary<string, string>();
                     var i = 2;
                     while (i < lines.Length) {
@@ -69,7 +69,7 @@ namespace GalvoNex.DotNetExtensions {
         /// after translation, so a translation must keep the same {n} markers.
         /// </summary>
         public static string T(string usEnglish, params object[] arguments) {
-            var i = T(usEnglish);
+            var translation = T(usEnglish);
 
             if (arguments != null && arguments.Length > 0) {
                 for (int j = 0; j < arguments.Length; j++) {
@@ -78,9 +78,7 @@ namespace GalvoNex.DotNetExtensions {
                 }
             }
 
-            var s = string.Format(i, arguments!);
-
-            return s;
+            return string.Format(translation, arguments!);
         }
 
         private static string ConvertBack(string line) {
