@@ -37,15 +37,15 @@ namespace GalvoNex.DotNetExtensions {
             get {
                 WindowsIdentity? identity = WindowsIdentity.GetCurrent();
                 if (identity == null) return null;
-                var structName = identity.Name;
+                var userName = identity.Name;
                 identity.Dispose();
 
                 // Strip domain name, leaving only user name
-                if (structName != null) {
-                    structName = structName.Rest(structName.Pos("\\") + 1);
+                if (userName != null) {
+                    userName = userName.Rest(userName.Pos("\\") + 1);
                 }
 
-                return structName;
+                return userName;
             }
         }
 

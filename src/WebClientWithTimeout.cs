@@ -12,9 +12,8 @@ namespace GalvoNex.DotNetExtensions {
         static WebClientWithTimeout() {
             // Applies process-wide to every ServicePointManager user, once, when the type is first
             // used.
-            System.Net.ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls13
-                   | SecurityProtocolType.Tls12 // .NET 4.5+ only
-;
+            ServicePointManager.SecurityProtocol = SecurityProtocolType.Tls13
+                   | SecurityProtocolType.Tls12; // .NET 4.5+ only
         }
 
         /// <summary>
@@ -23,7 +22,7 @@ namespace GalvoNex.DotNetExtensions {
         /// </summary>
         public WebClientWithTimeout(TimeSpan timeout = default(TimeSpan), TimeSpan readWriteTimeout = default(TimeSpan), int maxLength = 10 * 1024 * 1024) {
             if (timeout != default(TimeSpan) && !timeout.TotalMilliseconds.IsInRange(0, int.MaxValue))
-                throw new System.ArgumentOutOfRangeException(nameof(timeout), timeout, "too big");
+                throw new ArgumentOutOfRangeException(nameof(timeout), timeout, "too big");
             
             this.Timeout = timeout;
             this.ReadWriteTimeout = readWriteTimeout;
@@ -32,7 +31,7 @@ namespace GalvoNex.DotNetExtensions {
         /// <summary>
         /// The cast assumes http or https URIs.
         /// </summary>
-        protected override WebRequest GetWebRequest(System.Uri uri) {
+        protected override WebRequest GetWebRequest(Uri uri) {
             HttpWebRequest httpWebRequest = (HttpWebRequest)base.GetWebRequest(uri);
             SetTimeouts(httpWebRequest);
             return httpWebRequest;
@@ -44,24 +43,24 @@ namespace GalvoNex.DotNetExtensions {
         /// InvalidDataException. Content-Length is not consulted.
         /// </summary>
         public new byte[] DownloadData(string uri) {
-            var httpWebRequest = (HttpWebRequest)GetWebRequest(string.IsNullOrEmpty(BaseAddress) ? new Uri(uri) : new Uri(new Uri(BaseAddress), uri));
-            using (var response = httpWebRequest.GetResponse()) {
+            var request = GetWebRequest(string.IsNullOrEmpty(BaseAddress) ? new Uri(uri) : new Uri(new Uri(BaseAddress), uri));
+            using (var response = request.GetResponse()) {
                 using (var rs = response.GetResponseStream()) {
-                    var str = new MemoryStream();
+                    var data = new MemoryStream();
                     var buffer = new byte[1024 * 64];
                     while (true) {
                         int actual = rs.Read(buffer, 0, buffer.Length);
                         if (actual == 0) {
                             break;
                         }
-                        if (str.Length + actual > this.MaxLength) {
+                        if (data.Length + actual > this.MaxLength) {
                             throw new InvalidDataException(Translator.T("Data at '{0}' is longer than the allowed maximum of {1}", uri, this.MaxLength));
                         }
-                        str.Write(buffer, 0, actual);
+                        data.Write(buffer, 0, actual);
                     }
                     rs.Dispose();
                     response.Dispose();
-                    return str.ToArray();
+                    return data.ToArray();
                 }
             }
         }
